@@ -4,4 +4,6 @@
 set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
 export MONO_IOMAP=all
+make -s -C "$root/stubs/kernel32"
+export LD_LIBRARY_PATH="$root/stubs/kernel32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 xvfb-run -a dotnet test "$root/tests/RegServerControl.Tests.csproj" -nologo

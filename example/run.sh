@@ -4,5 +4,7 @@
 set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
 dotnet build "$root/example/Example.csproj" -nologo -v q
+make -s -C "$root/stubs/kernel32"
 export MONO_IOMAP=all
+export LD_LIBRARY_PATH="$root/stubs/kernel32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 exec mono "$root/example/bin/Debug/net48/Example.exe" "$@"

@@ -11,6 +11,7 @@ namespace RegServerControl.Tests
     {
         /// <summary>
         /// WriteLog writes on the thread pool: waits up to ten seconds for today's log to hold the text.
+        /// The file is read with FileShare.ReadWrite, so that the read never makes a write fail.
         /// </summary>
         private static string[] WaitForLog(string dir, string text)
         {
@@ -19,7 +20,9 @@ namespace RegServerControl.Tests
             {
                 try
                 {
-                    string[] lines = File.ReadAllLines(file);
+                    string[] lines;
+                    using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        lines = reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
                     if (lines.Any(l => l.EndsWith("\t\t" + text)))
                         return lines;
                 }
