@@ -1,11 +1,22 @@
 #!/usr/bin/env bash
-# Builds the library and its tests and runs every test under Mono and Xvfb.
+# Builds the library, its tests and the stand-ins in stubs/, starts the SQL Server stand-in on a
+# free loopback port with a fresh database, and runs every test under Mono and Xvfb.
 # The exit code is the tests' result.
 set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
 export MONO_IOMAP=all
 make -s -C "$root/stubs/kernel32"
+export LD_LIBRARY_PATH="$root/stubs/kernel32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 dotnet build "$root/stubs/System.Management/System.Management.csproj" -nologo -v q
 export MONO_PATH="$root/stubs/System.Management/bin/Debug/net48${MONO_PATH:+:$MONO_PATH}"
-export LD_LIBRARY_PATH="$root/stubs/kernel32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+
+dotnet build "$root/stubs/SqlServer/SqlServer.csproj" -nologo -v q
+work=$(mktemp -d)
+dotnet "$root/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" 0 "$work/reg.db" > "$work/server.out" &
+server=$!
+trap 'kill $server; rm -rf "$work"' EXIT
+for _ in $(seq 100); do grep -q Listening "$work/server.out" && break; sleep 0.1; done
+port=$(sed -n 's/^Listening on 127.0.0.1,//p' "$work/server.out")
+export REGSERVERCONTROL_SQL="Server=127.0.0.1,$port;User ID=sa;Password=sa"
+
 xvfb-run -a dotnet test "$root/tests/RegServerControl.Tests.csproj" -nologo
