@@ -4,11 +4,7 @@
 # The exit code is the tests' result.
 set -euo pipefail
 root=$(cd "$(dirname "$0")" && pwd)
-export MONO_IOMAP=all
-make -s -C "$root/stubs/kernel32"
-export LD_LIBRARY_PATH="$root/stubs/kernel32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
-dotnet build "$root/stubs/System.Management/System.Management.csproj" -nologo -v q
-export MONO_PATH="$root/stubs/System.Management/bin/Debug/net48${MONO_PATH:+:$MONO_PATH}"
+source "$root/stubs/mono-env.sh"
 
 dotnet build "$root/stubs/SqlServer/SqlServer.csproj" -nologo -v q
 work=$(mktemp -d)

@@ -10,6 +10,7 @@ namespace RegServerControl.Tests
     public class ModuleListTests
     {
         private static readonly string Today = DateTime.Now.ToString("yyyy-MM-dd");
+        private static readonly string Schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SKWMS_REG.sql"));
 
         /// <summary>
         /// The SQL Server stand-in that test.sh starts; the table starts dropped.
@@ -51,7 +52,7 @@ namespace RegServerControl.Tests
         public void DatabaseListReadsTheTableRows()
         {
             string db = Database();
-            Run(db, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SKWMS_REG.sql")));
+            Run(db, Schema);
             const string insert = "INSERT INTO SKWMS_REG (Mkbh, Mkmch, State, AllowNum, Remark) VALUES (@p0, @p1, @p2, @p3, @p4)";
             Run(db, insert, "C1", "仓储管理主系统模块", "已购买", "10", "SKWMS");
             Run(db, insert, "T1", "TMS", "未购买", null, "TMS");
@@ -71,7 +72,7 @@ namespace RegServerControl.Tests
             Assert.Equal(e.InnerException.Message, e.Message);
             Assert.Contains("SKWMS_REG", e.Message);
 
-            Run(db, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SKWMS_REG.sql")));
+            Run(db, Schema);
             Assert.Empty(RegStrInfo.GetDataInfo(db));
         }
     }

@@ -139,25 +139,28 @@ sealed class TdsSession(TcpClient client, string connectionString)
     static void Request(SqliteConnection db, bool rpc, byte[] body, BinaryWriter w)
     {
         int pos = BitConverter.ToInt32(body, 0); // ALL_HEADERS
+        ushort status = 0;
         try
         {
+            string sql;
+            IEnumerable<(string Name, object Value)> parameters = [];
             if (!rpc)
+                sql = Encoding.Unicode.GetString(body, pos, body.Length - pos);
+            else
             {
-                Execute(db, Encoding.Unicode.GetString(body, pos, body.Length - pos), [], Done, w);
-                DoneToken(w, Done, 0, 0, 0);
-                return;
+                int nameLength = BitConverter.ToUInt16(body, pos);
+                pos += 2;
+                string proc = nameLength == 0xFFFF ? (BitConverter.ToUInt16(body, pos) == 10 ? "sp_executesql" : "") : Encoding.Unicode.GetString(body, pos, nameLength * 2);
+                pos += (nameLength == 0xFFFF ? 2 : nameLength * 2) + 2; // and the option flags
+                if (!proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
+                    throw new NotSupportedException("Only sp_executesql is supported, not " + proc);
+                var values = new List<(string Name, object Value)>();
+                while (pos < body.Length)
+                    values.Add(ReadParameter(body, ref pos));
+                sql = (string)values[0].Value; // then @params, then the named parameters
+                parameters = values.Skip(2);
             }
-            int nameLength = BitConverter.ToUInt16(body, pos);
-            pos += 2;
-            string proc = nameLength == 0xFFFF ? (BitConverter.ToUInt16(body, pos) == 10 ? "sp_executesql" : "") : Encoding.Unicode.GetString(body, pos, nameLength * 2);
-            pos += (nameLength == 0xFFFF ? 2 : nameLength * 2) + 2; // and the option flags
-            if (!proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-                throw new NotSupportedException("Only sp_executesql is supported, not " + proc);
-            var parameters = new List<(string Name, object Value)>();
-            while (pos < body.Length)
-                parameters.Add(ReadParameter(body, ref pos));
-            Execute(db, (string)parameters[0].Value, parameters.Skip(2), DoneInProc, w);
-            DoneToken(w, DoneProc, 0, 0, 0);
+            Execute(db, sql, parameters, rpc ? DoneInProc : Done, w);
         }
         catch (Exception e) when (e is SqliteException || e is NotSupportedException)
         {
@@ -173,8 +176,9 @@ sealed class TdsSession(TcpClient client, string connectionString)
                 BVarChar(t, "");
                 t.Write(1);
             });
-            DoneToken(w, rpc ? DoneProc : Done, DoneError, 0, 0);
+            status = DoneError;
         }
+        DoneToken(w, rpc ? DoneProc : Done, status, 0, 0);
     }
 
     static (string, object) ReadParameter(byte[] body, ref int pos)

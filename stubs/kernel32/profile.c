@@ -54,9 +54,10 @@ static void find(const char *text, long len, const char *section, const char *ke
         trimmed_equals(text, &s, &e, "");
         if (s < e && text[s] == '[' && text[e - 1] == ']') {
             long ns = s + 1, ne = e - 1;
-            if (in_section && trimmed_equals(text, &ns, &ne, section) == 0)
+            int match = trimmed_equals(text, &ns, &ne, section);
+            if (in_section && !match)
                 break;
-            in_section = trimmed_equals(text, &ns, &ne, section);
+            in_section = match;
             if (in_section)
                 p->section_end = next;
         } else if (in_section && s < e) {
