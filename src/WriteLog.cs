@@ -8,6 +8,7 @@ namespace RegServerControl
     /// </summary>
    public class WriteLog
     {
+        private static readonly object locker = new object();
         public static void Write(string msg)
         {
             // One file per day, named yyyyMMdd plus .Log.
@@ -18,6 +19,8 @@ namespace RegServerControl
         {
             Action act = delegate
             {
+                // One write at a time, so two pool threads never create or append to the file together.
+                lock (locker)
                 try
                 {
                     // The path is relative to the current directory, which can differ from the
