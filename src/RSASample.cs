@@ -238,7 +238,7 @@ namespace RegServerControl
                 return string.Empty;
             }
 
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
+            using RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
             // The Base64 round trip leaves the UTF-8 bytes unchanged.
             strText = Convert.ToBase64String(Encoding.UTF8.GetBytes(strText));
             rsa.ImportCspBlob(Convert.FromBase64String(strPublicKey));
