@@ -16,8 +16,7 @@ namespace RegServerControl
 
         public static string decode(string str)
         {
-            byte[] outputb1 = System.Convert.FromBase64String(str);
-            return Encoding.UTF8.GetString(outputb1);
+            return Encoding.UTF8.GetString(System.Convert.FromBase64String(str));
         }
     }
 }

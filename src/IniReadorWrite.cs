@@ -59,7 +59,7 @@ namespace RegServerControl
                 StringBuilder temp = new StringBuilder(500);
                 // Returns defaultValue when the key is missing. Longer values are cut to 499
                 // characters, because the 500-character buffer includes the terminating null.
-                int i = GetPrivateProfileString(section, key, defaultValue, temp, 500, sPath);
+                GetPrivateProfileString(section, key, defaultValue, temp, 500, sPath);
                 return temp.ToString();
             }
             catch

@@ -25,7 +25,7 @@ namespace RegServerControl
                 {
                     // The path is relative to the current directory, which can differ from the
                     // program's folder.
-                    string dir = $@"{Environment.CurrentDirectory.ToString()}\Log\";
+                    string dir = $@"{Environment.CurrentDirectory}\Log\";
                     if (!Directory.Exists(dir))
                     {
                         Directory.CreateDirectory(dir);
