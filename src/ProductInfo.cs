@@ -165,7 +165,6 @@ namespace RegServerControl
         {
             try
             {
-                ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
                 // Reads drive C only. A missing drive or a null serial throws and yields unknow.
                 ManagementObject disk = new ManagementObject("win32_logicaldisk.deviceid=\"c:\"");
                 disk.Get();
