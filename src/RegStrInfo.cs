@@ -172,14 +172,13 @@ namespace RegServerControl
         /// <summary>
         /// 返回模块信息
         /// </summary>
-        /// <param name="sql"></param>
+        /// <param name="connectionString"></param>
         /// <returns></returns>
-        public static List<DataInfo> GetDataInfo(string sql)
+        public static List<DataInfo> GetDataInfo(string connectionString)
         {
             using (SqlCommand cmd = new SqlCommand())
             {
-                // The argument is used as the connection string, not as query text.
-                SqlConnection con = new SqlConnection(sql);
+                SqlConnection con = new SqlConnection(connectionString);
                 cmd.Connection = con;
                 cmd.CommandType = CommandType.Text;
                 // Rows are read by column name below, so the table needs Mkbh, Mkmch, State,
