@@ -276,19 +276,19 @@ namespace RegServerControl
         {
             RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
             // Only the certificate's public key is used. The content must fit a single block.
-            X509Certificate2 pfx = new X509Certificate2(@"D:\Config\dsptest.cer");
-            string prk = pfx.PublicKey.Key.ToXmlString(false);
-            rsa.FromXmlString(prk);
+            X509Certificate2 cer = new X509Certificate2(@"D:\Config\dsptest.cer");
+            string publicKey = cer.PublicKey.Key.ToXmlString(false);
+            rsa.FromXmlString(publicKey);
             return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(content), false));
         }
 
         public static string RSADecrypt(string content)
         {
-            byte[] toDecryptLen = Convert.FromBase64String(content);
+            byte[] cipherbytes = Convert.FromBase64String(content);
             RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
             X509Certificate2 pfxsender = new X509Certificate2(@"D:\Config\test.pfx", "PFX_PASSWORD_PLACEHOLDER", X509KeyStorageFlags.Exportable);
             rsa.FromXmlString(pfxsender.PrivateKey.ToXmlString(true));
-            byte[] t = rsa.Decrypt(Convert.FromBase64String(content), false);
+            byte[] t = rsa.Decrypt(cipherbytes, false);
             return Encoding.UTF8.GetString(t);
         }
     }
