@@ -239,10 +239,8 @@ namespace RegServerControl
             }
 
             using RSACryptoServiceProvider rsa = new RSACryptoServiceProvider();
-            // The Base64 round trip leaves the UTF-8 bytes unchanged.
-            strText = Convert.ToBase64String(Encoding.UTF8.GetBytes(strText));
             rsa.ImportCspBlob(Convert.FromBase64String(strPublicKey));
-            byte[] toEncryptArray = Convert.FromBase64String(strText);
+            byte[] toEncryptArray = Encoding.UTF8.GetBytes(strText);
             if (toEncryptArray == null || toEncryptArray.Length == 0)
             {
                 throw new NotSupportedException();
